@@ -337,20 +337,8 @@ namespace Chapayev
         }
         private void CheckForCoinsOffTheBoard()
         {
-            // The flag is reset to the awake state of each coin visited. If a black coin exists,
-            // the second loop's value is the one that decides.
-            foreach (Body body in whiteCoins)
-            {
-                awakeCheck = body.Awake;
-                if (body.Awake)
-                    break;
-            }
-            foreach (Body body in blackCoins)
-            {
-                awakeCheck = body.Awake;
-                if (body.Awake)
-                    break;
-            }
+            // The flag is true while any coin of either colour still moves.
+            awakeCheck = CoinAwakeCheck(whiteCoins) || CoinAwakeCheck(blackCoins);
 
             if (!awakeCheck)
             {
@@ -540,18 +528,7 @@ namespace Chapayev
             // "wait" is shown while any coin still moves. Otherwise the player whose turn it is
             // gets shown: p1 is black and p2 is white.
             Texture2D currentTex = wait;
-            foreach (Body body in whiteCoins)
-            {
-                awakeCheck = body.Awake;
-                if (body.Awake)
-                    break;
-            }
-            foreach (Body body in blackCoins)
-            {
-                awakeCheck = body.Awake;
-                if (body.Awake)
-                    break;
-            }
+            awakeCheck = CoinAwakeCheck(whiteCoins) || CoinAwakeCheck(blackCoins);
             
             if (!awakeCheck)
             {
