@@ -63,6 +63,7 @@ namespace FarseerPhysics.Dynamics
 
         public List<Fixture> FixtureList { get; } = new List<Fixture>();
         public object UserData { get; set; }
+        /// <summary>Kept only: the page sets Category.All, with which every pair collides.</summary>
         public Category CollidesWith { get; set; } = Category.All;
 
         /// <summary>Velocity lost per second: each step keeps 1 - dt * LinearDamping of it.</summary>
