@@ -18,11 +18,11 @@ public sealed class GamePageTests : IDisposable
     static readonly int[] Columns = { 30, 90, 150, 210, 270, 330, 390, 450 };
     readonly PhoneApplicationFrame frame = new PhoneApplicationFrame();
 
-    void Start(int players)
+    void Start(int players, int frames = 60)
     {
         new App();
         frame.Navigate(new Uri("/GamePage.xaml?players=" + players, UriKind.Relative));
-        Frames(60);
+        Frames(frames);
     }
 
     public void Dispose()
@@ -77,9 +77,7 @@ public sealed class GamePageTests : IDisposable
     [Fact]
     public void StartShowsBoardRowsScoresAndWaitUntilTheCoinsRest()
     {
-        new App();
-        frame.Navigate(new Uri("/GamePage.xaml?players=2", UriKind.Relative));
-        Frames(1);
+        Start(2, 1);
         Assert.True(Drawn("Textures/1/wait"));
         Frames(59);
         Assert.Contains(("Textures/1/board", new Vector2(0, 100)), SpriteBatch.LastFrame);
