@@ -38,13 +38,16 @@ namespace System.Windows
         // registers them with the root for FindName. Other elements (layout panels) only hold children.
         static void Build(XElement element, object target, FrameworkElement root)
         {
-            foreach (XAttribute attribute in element.Attributes().Where(a => target != null && !a.IsNamespaceDeclaration))
+            if (target != null)
             {
-                PropertyInfo property = target.GetType().GetProperty(attribute.Name.LocalName);
-                if (attribute.Name.LocalName == "Name")
-                    root.names[attribute.Value] = target;
-                else if (property != null)
-                    property.SetValue(target, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(attribute.Value));
+                foreach (XAttribute attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
+                {
+                    PropertyInfo property = target.GetType().GetProperty(attribute.Name.LocalName);
+                    if (attribute.Name.LocalName == "Name")
+                        root.names[attribute.Value] = target;
+                    else if (property != null)
+                        property.SetValue(target, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(attribute.Value));
+                }
             }
             foreach (XElement child in element.Elements())
             {
