@@ -229,6 +229,8 @@ namespace Chapayev
                         // only sees coins lost by this shot.
                         blackCoinsOffTheBoard = 0;
                         whiteCoinsOffTheBoard = 0;
+                        // Each selection pushes its coin once: a second flick needs a new tap.
+                        selectedCoin.Clear();
                 }
                 if (gesture.GestureType == GestureType.Tap)
                 {
@@ -690,6 +692,14 @@ namespace Chapayev
                     lastPlayBy = string.Empty;
                     if (gameInfo.whiteScore > 0 && gameInfo.whiteScore >= (9 - gameInfo.blackScore))
                         gameInfo.whiteScore -= 1;
+                }
+
+                // One shot can knock off the last coins of both sides. Nobody scores, but the round
+                // is over, so the top-right square starts the next one.
+                if (whiteCoins.Count == 0 & blackCoins.Count == 0)
+                {
+                    gameInfo.roundOver = true;
+                    lastPlayBy = string.Empty;
                 }
             }
 

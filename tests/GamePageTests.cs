@@ -110,13 +110,14 @@ public sealed class GamePageTests : IDisposable
     }
 
     [Fact]
-    public void FlickedCoinShowsWaitWhileItAloneMovesThenRestsAndBlackPlays()
+    public void FlickedCoinIsPushedOnceShowsWaitWhileItAloneMovesThenRestsAndBlackPlays()
     {
         Start(2);
         Touch(GestureType.Tap, 270, 670);
         Touch(GestureType.Flick, 0, -150);
+        Touch(GestureType.Flick, 0, -150);
         Frames(10);
-        Assert.True(Coins("Textures/1/2").Single(c => c.X == 270).Y < 660);
+        Assert.Equal((270f, 653f), Coins("Textures/1/2").Single(c => c.X == 270));
         Assert.True(Drawn("Textures/1/wait"));
         Settle();
         Assert.Equal(8, Coins("Textures/1/1").Length);
@@ -154,6 +155,19 @@ public sealed class GamePageTests : IDisposable
     public void ClearingTheBlackRowWinsTheRoundAndTheNextRoundMovesWhiteForward()
     {
         Start(2);
+        // Each side throws its own coins off until one of each is left; one shot knocks both off.
+        foreach (int x in Columns.Where(x => x != 390))
+        {
+            Shoot(x, 670, 0, 900);
+            Shoot(x, 130, 0, -900);
+        }
+        Touch(GestureType.Tap, 390, 670);
+        Touch(GestureType.Flick, 180, -3000);
+        Frames(30);
+        Assert.False(Drawn("Textures/1/1") || Drawn("Textures/1/2"));
+        Touch(GestureType.Tap, 455, 25);
+        Assert.Equal(Row(670), Coins("Textures/1/2"));
+
         WinRound(670);
         Frames(30);
         Assert.True(Drawn("Textures/1/p2roundwin"));
