@@ -313,7 +313,7 @@ namespace Chapayev
             {
                 // The countdown starts only after white has shot and every white coin has stopped
                 // moving.
-                if (lastPlayBy == "W" && !IsCountDown && !CoinAwakeCheck(whiteCoins))
+                if (lastPlayBy == WHITECOIN && !IsCountDown && !CoinAwakeCheck(whiteCoins))
                 {
                     turnTimeStart = 0;
                     IsCountDown = true;
@@ -321,7 +321,7 @@ namespace Chapayev
 
                 // turnTimeStart counts from 0 to turnTime. The computer moves exactly when it
                 // reaches turnTime, and AIPlayer then resets the countdown.
-                if (lastPlayBy == "W" && IsCountDown && turnTimeStart <= turnTime)
+                if (lastPlayBy == WHITECOIN && IsCountDown && turnTimeStart <= turnTime)
                 {
                     turnTimeStart++;
                     if (turnTimeStart == turnTime)
@@ -347,27 +347,27 @@ namespace Chapayev
                 // Turn rule once everything has stopped: lastPlayBy names the side whose turn just
                 // ended. If black knocked off only white coins, lastPlayBy is set to "W", so black
                 // shoots again. If both colours fell, it stays "B", so white plays next.
-                if (blackCoinsOffTheBoard == 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == "B")
+                if (blackCoinsOffTheBoard == 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == BLACKCOIN)
                 {
-                    lastPlayBy = "W"; 
+                    lastPlayBy = WHITECOIN;
                     turnTimeStart = 0;
                     IsCountDown = false;
                 }
-                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == "B")
+                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == BLACKCOIN)
                 {
-                    lastPlayBy = "B"; 
+                    lastPlayBy = BLACKCOIN;
                     turnTimeStart = 0;
                     IsCountDown = false;
                 }
-                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard == 0 && lastPlayBy == "W")
+                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard == 0 && lastPlayBy == WHITECOIN)
                 {
-                    lastPlayBy = "B"; 
+                    lastPlayBy = BLACKCOIN;
                     turnTimeStart = 0;
                     IsCountDown = false;
                 }
-                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == "W")
+                else if (blackCoinsOffTheBoard > 0 && whiteCoinsOffTheBoard > 0 && lastPlayBy == WHITECOIN)
                 {
-                    lastPlayBy = "W"; 
+                    lastPlayBy = WHITECOIN;
                     turnTimeStart = 0;
                     IsCountDown = false;
                 }
@@ -393,7 +393,7 @@ namespace Chapayev
             // Black is moved by AIPlayer.
             if (players == 1)
             {
-                if (lastPlayBy == "B" || lastPlayBy == string.Empty)
+                if (lastPlayBy == BLACKCOIN || lastPlayBy == string.Empty)
                 {
                     foreach (Body coin in whiteCoins)
                     {
@@ -407,7 +407,7 @@ namespace Chapayev
             }
             if (players == 2)
             {
-                if (lastPlayBy == "B" || lastPlayBy == string.Empty)
+                if (lastPlayBy == BLACKCOIN || lastPlayBy == string.Empty)
                 {
                     foreach (Body coin in whiteCoins)
                     {
