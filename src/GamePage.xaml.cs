@@ -143,7 +143,7 @@ namespace Chapayev
             GraphicsDeviceExtensions.SetSharingMode(SharedGraphicsDeviceManager.Current.GraphicsDevice, true);
             
             spriteBatch = new SpriteBatch(SharedGraphicsDeviceManager.Current.GraphicsDevice);
-            board = contentManager.Load<Texture2D>((string.Format("Textures/{0}/board", theme.ToString())));
+            board = contentManager.Load<Texture2D>(string.Format("Textures/{0}/board", theme.ToString()));
             coin1 = contentManager.Load<Texture2D>(string.Format("Textures/{0}/1", theme.ToString()));
             coin2 = contentManager.Load<Texture2D>(string.Format("Textures/{0}/2", theme.ToString()));
             selectedTex = contentManager.Load<Texture2D>(string.Format("Textures/{0}/selected", theme.ToString()));
@@ -218,12 +218,12 @@ namespace Chapayev
                 
                 if (gesture.GestureType == GestureType.Flick && selectedCoin.Count>0)
                 {
-                    Body coin = selectedCoin[0] as Body;
+                    Body coin = selectedCoin[0];
                     
                     // The flick delta is in screen pixels per second. Dividing by 0.6 scales it up
                     // by about 1.67 before it becomes a force in simulation units. For example, a
                     // delta of (0, -600) becomes (0, -1000) display units.
-                    coin.ApplyForce((ConvertUnits.ToSimUnits(Vector2.Divide(gesture.Delta,0.6f))));
+                    coin.ApplyForce(ConvertUnits.ToSimUnits(Vector2.Divide(gesture.Delta,0.6f)));
                         lastPlayBy = coin.UserData.ToString();
                         // The off-board counters restart at each shot, so CheckForCoinsOffTheBoard
                         // only sees coins lost by this shot.
@@ -296,7 +296,7 @@ namespace Chapayev
                 // InitCoins.
                 foreach (Body body in coinsForRemoval)
                 {
-                    if ((Fixture)body.FixtureList[0] != null)
+                    if (body.FixtureList[0] != null)
                         body.FixtureList[0].Dispose();
                     blackCoins.Remove(body);
                     whiteCoins.Remove(body);
