@@ -236,7 +236,7 @@ namespace Chapayev
                 {
                     // The top-left 50x50 area restarts the whole game, but only after it has been
                     // won.
-                    Rectangle soundBtn = new Rectangle(0, 0, 50, 50);
+                    Rectangle newGameRect = new Rectangle(0, 0, 50, 50);
                     // The top-right 50x50 area starts the next round. It only works between rounds
                     // and before the game is over.
                     Rectangle newRoundRect = new Rectangle(430, 0, 50, 50);
@@ -245,7 +245,7 @@ namespace Chapayev
                         // The scores decide where each row starts in the next round.
                         InitCoins(gameInfo.whiteScore, gameInfo.blackScore);
                     }
-                    if (soundBtn.Contains((int)gesture.Position.X, (int)gesture.Position.Y) && gameInfo.gameOver)
+                    if (newGameRect.Contains((int)gesture.Position.X, (int)gesture.Position.Y) && gameInfo.gameOver)
                     {
                         gameInfo.gameOver = false;
                         gameInfo.roundId = 0;
