@@ -668,9 +668,7 @@ namespace Chapayev
         {
             if (!gameInfo.roundOver)
             {
-                // This uses a non-short-circuit &. Both counts are plain ints, so the result is
-                // the same as with &&.
-                if (whiteCoins.Count > 0 & blackCoins.Count == 0)
+                if (whiteCoins.Count > 0 && blackCoins.Count == 0)
                 {
                     gameInfo.whiteScore += 1;
                     gameInfo.roundOver = true;
@@ -684,7 +682,7 @@ namespace Chapayev
                         gameInfo.blackScore -= 1;
                 }
                 
-                if (whiteCoins.Count == 0 & blackCoins.Count > 0)
+                if (whiteCoins.Count == 0 && blackCoins.Count > 0)
                 {
                     gameInfo.blackScore += 1;
                     gameInfo.roundOver = true;
@@ -696,7 +694,7 @@ namespace Chapayev
 
                 // One shot can knock off the last coins of both sides. Nobody scores, but the round
                 // is over, so the top-right square starts the next one.
-                if (whiteCoins.Count == 0 & blackCoins.Count == 0)
+                if (whiteCoins.Count == 0 && blackCoins.Count == 0)
                 {
                     gameInfo.roundOver = true;
                     lastPlayBy = string.Empty;
