@@ -136,8 +136,7 @@ namespace Chapayev
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // The "players" query value must be present and numeric. It is expected to be 1 or 2.
-            string mode = NavigationContext.QueryString["players"];
-            players = int.Parse(mode);
+            players = int.Parse(NavigationContext.QueryString["players"]);
 
             // Set XNA to share the graphics device
             GraphicsDeviceExtensions.SetSharingMode(SharedGraphicsDeviceManager.Current.GraphicsDevice, true);
